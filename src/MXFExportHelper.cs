@@ -177,8 +177,8 @@ namespace MXFExport
             Vector3d frameOriginPointVector = new Vector3d(frameOriginPoint.X,
                                                            frameOriginPoint.Y,
                                                            frameOriginPoint.Z);
-            // The frame origin offset is passed through the instance transform, which includes the
-            // scaled translation. The result is then added to originPoint again below.
+            // The frame origin offset is turned into the instance's axes (no translation), and is
+            // added to originPoint once below.
             frameOriginPointVector.TransformBy(transformationMatrix);
 
             Vector3d XAxisVector = Vector3d.XAxis;
