@@ -273,9 +273,9 @@ namespace MXFExport
                         XYZ localMaxOut;
                         XYZ localMinOut;
 
-                        // Instance geometry is requested with the instance's own transform, so
-                        // nested solids come back in the same coordinates as top-level ones.
-                        var instanceGeometryElement = geometryInstance.GetInstanceGeometry(geometryInstance.Transform);
+                        // Instance geometry already stands in the instance's position, so nested
+                        // solids come back in the same coordinates as top-level ones.
+                        var instanceGeometryElement = geometryInstance.GetInstanceGeometry();
 
                         // The recursion appends to the same list. Because it returns true when the
                         // list holds any solid at all, an instance with no qualifying solids of

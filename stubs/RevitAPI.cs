@@ -181,8 +181,8 @@ namespace Autodesk.Revit.DB
         public Transform Transform { get; set; } = new Transform();
         public GeometryElement SymbolGeometry { get; set; } = new GeometryElement();
 
-        /// <summary>The symbol geometry with each solid mapped through the given transform.</summary>
-        public GeometryElement GetInstanceGeometry(Transform transform) =>
-            new GeometryElement(SymbolGeometry.Select(o => o is Solid solid ? solid.MappedBy(transform) : o).ToArray());
+        /// <summary>The symbol geometry with each solid mapped into the instance's position.</summary>
+        public GeometryElement GetInstanceGeometry() =>
+            new GeometryElement(SymbolGeometry.Select(o => o is Solid solid ? solid.MappedBy(Transform) : o).ToArray());
     }
 }
