@@ -52,21 +52,21 @@ namespace MXFExport
                 min *= m_scaleFactor;
                 max *= m_scaleFactor;
 
-                double HeightH = Math.Abs(max.Y - min.Y);
+                double thickness = Math.Abs(max.Y - min.Y);
 
                 // Vertical members (Fillet) run along Z, so their length is the Z extent and their
                 // section height is the X extent. Horizontal members swap the two. Y is always
                 // taken as the thickness through the wall.
-                double HeightT = isVerticalMember ? Math.Abs(max.Z - min.Z) : Math.Abs(max.X - min.X);
-                double WidthTop = isVerticalMember ? Math.Abs(max.X - min.X) : Math.Abs(max.Z - min.Z);
+                double length = isVerticalMember ? Math.Abs(max.Z - min.Z) : Math.Abs(max.X - min.X);
+                double sectionHeight = isVerticalMember ? Math.Abs(max.X - min.X) : Math.Abs(max.Z - min.Z);
 
                 frameMemberPart.Name = Resources.MXF_PartName + (count++).ToString();
                 frameMemberPart.Ply = 1;
 
                 WoodMember woodMember = frameMemberPart.WoodMembers.CreateItem();
                 woodMember.Name = woodMemberName;
-                woodMember.OverallThickness = (float)HeightH;
-                woodMember.OverallLength = (float)HeightT;
+                woodMember.OverallThickness = (float)thickness;
+                woodMember.OverallLength = (float)length;
                 woodMember.Ply = 1;
                 woodMember.MemberType = memberType;
                 woodMember.Structural = isStructural;
@@ -74,8 +74,8 @@ namespace MXFExport
                 TimberSection timberSection = woodMember.CreateNewTimberSection();
                 timberSection.Grade = Resources.MXF_None;
                 timberSection.Species = Resources.MXF_None;
-                timberSection.Height = (float)WidthTop;
-                timberSection.Thickness = (float)HeightH;
+                timberSection.Height = (float)sectionHeight;
+                timberSection.Thickness = (float)thickness;
 
                 if (!revitSolid.Faces.IsEmpty)
                 {
