@@ -109,9 +109,9 @@ namespace MXFExport
                 boundingPolygons.Add(new Point2d((max.X - frameOriginPoint.X), (max.Z - frameOriginPoint.Z))); // bottom-right
                 boundingPolygons.Add(new Point2d((min.X - frameOriginPoint.X), (max.Z - frameOriginPoint.Z))); // bottom--left
 
-                foreach (Point2d polygon in boundingPolygons)
+                foreach (Point2d point in boundingPolygons)
                 {
-                    woodMember.FrontFace.Polygon.AddItem(new Point2d(polygon));
+                    woodMember.FrontFace.Polygon.AddItem(new Point2d(point));
                 }
 
                 if (isVerticalMember)
