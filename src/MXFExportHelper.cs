@@ -187,27 +187,27 @@ namespace MXFExport
             XAxisVector.TransformBy(transformationMatrix);
             YAxisVector.TransformBy(transformationMatrix);
 
-            XYZ FrameOriginPoint = new XYZ(originPoint.X + frameOriginPointVector.X,
-                                           originPoint.Y + frameOriginPointVector.Y,
-                                           (originPoint.Z - levelElevation) + frameOriginPointVector.Z);
+            XYZ positionOrigin = new XYZ(originPoint.X + frameOriginPointVector.X,
+                                         originPoint.Y + frameOriginPointVector.Y,
+                                         (originPoint.Z - levelElevation) + frameOriginPointVector.Z);
 
             // END QUICK AND DIRTY
 
             Position position = new Position(MXFDoc);
-            position.Origin = new Point3d(FrameOriginPoint.X, FrameOriginPoint.Y, FrameOriginPoint.Z);
+            position.Origin = new Point3d(positionOrigin.X, positionOrigin.Y, positionOrigin.Z);
             // The axis points are the origin plus unit direction vectors, flattened to the
             // origin's Z.
-            position.XAxis = new Point3d(FrameOriginPoint.X + XAxisVector.X,
-                                         FrameOriginPoint.Y + XAxisVector.Y,
-                                         FrameOriginPoint.Z);
+            position.XAxis = new Point3d(positionOrigin.X + XAxisVector.X,
+                                         positionOrigin.Y + XAxisVector.Y,
+                                         positionOrigin.Z);
             // The MXF Y axis is taken as world up (+1 in Z), and the transformed Revit Y direction
             // is used as the MXF Z axis. Both axis points are kept at the origin's height.
-            position.YAxis = new Point3d(FrameOriginPoint.X,
-                                         FrameOriginPoint.Y,
-                                         FrameOriginPoint.Z + 1);
-            position.ZAxis = new Point3d(FrameOriginPoint.X + YAxisVector.X,
-                                         FrameOriginPoint.Y + YAxisVector.Y,
-                                         FrameOriginPoint.Z);
+            position.YAxis = new Point3d(positionOrigin.X,
+                                         positionOrigin.Y,
+                                         positionOrigin.Z + 1);
+            position.ZAxis = new Point3d(positionOrigin.X + YAxisVector.X,
+                                         positionOrigin.Y + YAxisVector.Y,
+                                         positionOrigin.Z);
             buildingFrame.PositionRef = position;
 
         }
