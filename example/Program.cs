@@ -30,7 +30,6 @@ Transform panelTransform = new Transform { Origin = new XYZ(20, 10, 0), BasisX =
 FamilyInstance panel = new FamilyInstance { Name = "Wall Panel", Transform = panelTransform };
 GeometryInstance panelGeometry = new GeometryInstance
 {
-    Symbol = new FamilySymbol { Name = "Panel 4x8" },
     Transform = panelTransform,
     SymbolGeometry = new GeometryElement(studs.Concat(plates).Append(chip).ToArray()),
 };

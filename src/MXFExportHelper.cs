@@ -269,7 +269,6 @@ namespace MXFExport
                     GeometryInstance geometryInstance = geometryObject as GeometryInstance;
                     if (geometryInstance != null)
                     {
-                        var typeName = geometryInstance.Symbol.Name;
                         XYZ localMaxOut;
                         XYZ localMinOut;
 

@@ -177,7 +177,6 @@ namespace Autodesk.Revit.DB
 
     public class GeometryInstance : GeometryObject
     {
-        public FamilySymbol Symbol { get; set; } = new FamilySymbol();
         public Transform Transform { get; set; } = new Transform();
         public GeometryElement SymbolGeometry { get; set; } = new GeometryElement();
 
