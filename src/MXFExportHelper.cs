@@ -377,10 +377,10 @@ namespace MXFExport
                     case StorageType.Integer:
                         // Integer parameters are converted without any unit scaling. String,
                         // ElementId and None storage all give 0.
-                        value = (double)param.AsInteger();
+                        value = param.AsInteger();
                         break;
                     case StorageType.Double:
-                        value = (double)param.AsDouble();
+                        value = param.AsDouble();
                         break;
                     case StorageType.String:
                         break;
